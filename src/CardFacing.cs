@@ -79,6 +79,7 @@ public class CardFacing : MonoBehaviour {
 
 		if (destroy) {
 			ca -= 0.015f;
+			color.a = ca;
 			link_to_fruit.GetComponent<SpriteRenderer>().color = color;
 			if (destroy_extra_size) {
 				this.transform.localScale *= 0.96f;
