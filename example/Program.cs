@@ -1,6 +1,6 @@
 // The engine's part: lays out the scene that the game's scripts look up, with blank art, and runs frames fed by
 // lines typed on standard input: "tap X Y" (a tap at that screen pixel, then one frame), "wait S" (S seconds of
-// frames), "show" (every active object). End of input ends it.
+// frames), "show" (every active object). The first frame runs at launch; end of input ends it.
 using System;
 using System.Globalization;
 using System.Linq;
@@ -100,6 +100,7 @@ public static class Example {
 	{
 		CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
 		Build ("PlayerPrefs.txt");
+		Engine.Frame ();
 		string line;
 		while ((line = Console.ReadLine ()) != null) {
 			string[] w = line.Split (' ', StringSplitOptions.RemoveEmptyEntries);
