@@ -120,7 +120,7 @@ namespace UnityEngine {
 			transform = new Transform { gameObject = this };
 			Engine.roots.Add (this);
 		}
-		public bool activeInHierarchy => activeSelf && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
+		internal bool activeInHierarchy => activeSelf && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
 		public void SetActive (bool value) { activeSelf = value; }
 		public T AddComponent<T> () where T : Component, new() => (T)Add (new T ());
 		/// Awake runs here, on an object active in its hierarchy.
@@ -354,6 +354,6 @@ namespace UnityEngine {
 		}
 
 		/// Every object active in its hierarchy.
-		public static IEnumerable<GameObject> All () => roots.ToList ().SelectMany (g => Tree (g, true));
+		internal static IEnumerable<GameObject> All () => roots.ToList ().SelectMany (g => Tree (g, true));
 	}
 }
