@@ -20,7 +20,7 @@ public class CardFacing : MonoBehaviour {
 	public bool use_text = false;
 	public int create_time_max = 50;
 	/// <summary>
-	/// Holds at most two face-down cards; a third flip resets both to facing and clears the list
+	/// Holds at most two open cards; a third flip resets both to facing and clears the list
 	/// first.
 	/// </summary>
 	public static List<GameObject> CardsOpened = new List<GameObject>();
@@ -89,7 +89,7 @@ public class CardFacing : MonoBehaviour {
 			}
 		}
 		// Every card runs this check, so a mismatched pair turns back only once both have rotated
-		// past 178 degrees.
+		// past 178 degrees; the list is then emptied, so the next tap opens the card it hits.
 		if (CardsOpened.Count == 2) {
 			if (CardsOpened [0].name != CardsOpened [1].name) {
 				if (CardsOpened [0].GetComponent<CardFacing> ().transform.rotation.eulerAngles.y > 178) {
@@ -97,6 +97,7 @@ public class CardFacing : MonoBehaviour {
 						for (int i = 0; i < CardsOpened.Count; i++) {
 							CardsOpened [i].GetComponent<CardFacing> ().card_facing = true;	
 						}
+						CardsOpened.Clear ();
 					}
 				}
 			}

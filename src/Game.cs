@@ -57,8 +57,8 @@ public class Game : MonoBehaviour {
 						zoznam_ovocia_aktualnej_hry_objekty [c].GetComponent<CardFacing> ().destroy = true;
 					}
 
-					// Both lists are reset here so the cleared-board check in FixedUpdate does not
-					// fire while the failed screen is waiting.
+					// zoznam_ovocia_aktualnej_hry keeps its pairs, so the cleared-board check in
+					// FixedUpdate does not fire while the failed screen is waiting.
 					CardFacing.CardsOpened = new List<GameObject>();
 					zoznam_ovocia_aktualnej_hry_objekty = new List<GameObject>();
 			Invoke("create_game_failed_screen", 1.0f);
@@ -267,7 +267,7 @@ public class Game : MonoBehaviour {
 				pomG.GetComponent<CardFacing>().link_to_fruit = pomFruit;
 				pomG.GetComponent<CardFacing>().link_to_card = pomCard;
 				pomG.GetComponent<CardFacing>().link_to_text = pomNazov;
-				// Turned 180 degrees so the card starts face down.
+				// Turned 180 degrees so the card starts face up.
 				pomG.transform.Rotate(new Vector3(0,180,0));
 				// Each card waits 10 more steps than the previous one, so the board appears card
 				// by card.

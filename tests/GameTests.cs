@@ -129,17 +129,18 @@ public class GameTests {
 		Engine.Run (1);
 		Assert.Empty (Cards.Intersect (pair));
 
-		GameObject a = pairs [1] [0], b = pairs [2] [0], c = pairs [3] [0], d = pairs [4] [0], e = pairs [5] [0];
+		GameObject a = pairs [1] [0], b = pairs [2] [0], c = pairs [3] [0], d = pairs [4] [0];
 		Tap (a);
 		Tap (b);
 		Assert.True (Played ("policka_failed"));
 		Engine.Run (3);
 		Assert.True (Angle (a) < 1 && Angle (b) < 1);
+		Tap (a);
+		Assert.False (a.GetComponent<CardFacing> ().card_facing);
 		Tap (c);
 		Tap (d);
-		Tap (e);
-		Assert.True (c.GetComponent<CardFacing> ().card_facing && d.GetComponent<CardFacing> ().card_facing);
-		Assert.Equal (new[] { e }, CardFacing.CardsOpened);
+		Assert.True (a.GetComponent<CardFacing> ().card_facing && c.GetComponent<CardFacing> ().card_facing);
+		Assert.Equal (new[] { d }, CardFacing.CardsOpened);
 	}
 
 	[Fact]
