@@ -93,7 +93,7 @@ public class Game : MonoBehaviour {
 		// Fill is energy over maximum, clamped to 0..1; for example 7 of 20 scales the bar to
 		// 0.35.
 		float perc = (energia / (energia_max));
-		float x = Mathf.Max(Mathf.Min(1.0f,perc),0) * 1.0f;;
+		float x = Mathf.Max(Mathf.Min(1.0f,perc),0);
 		GameObject.Find ("progress_fill_top").transform.localScale = new Vector3 (x,GameObject.Find ("progress_fill_top").transform.localScale.y,GameObject.Find ("progress_fill_top").transform.localScale.z);
 	}
 
@@ -354,10 +354,10 @@ public class Game : MonoBehaviour {
 	public void LOAD2()
 	{
 		zoznam_odomknuteho_ovocia_hraca = new List<GameObject> ();
-				int velkostPolaEnergie = PlayerPrefs.GetInt("odhalene_ovocie_velkost_pola");
+				int velkostPolaOvocia = PlayerPrefs.GetInt("odhalene_ovocie_velkost_pola");
 				// Names that match no fruit in the full list are skipped, so the unlocked list can
 				// be shorter than the stored count.
-				for(int i =0;i<velkostPolaEnergie;i++)
+				for(int i =0;i<velkostPolaOvocia;i++)
 				{
 					string ovocie = PlayerPrefs.GetString ("unlocked_fruit_" + i);
 					for(int j=0;j<zoznam_vsetkeho_ovocia.Count;j++)
