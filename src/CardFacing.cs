@@ -130,29 +130,29 @@ public class CardFacing : MonoBehaviour {
 					CardsOpened [1].GetComponent<CardFacing> ().link_to_text.GetComponent<Renderer> ().enabled = false;
 					Game.zoznam_ovocia_aktualnej_hry_objekty.Remove (CardsOpened [0]);
 					Game.zoznam_ovocia_aktualnej_hry_objekty.Remove (CardsOpened [1]);
-					Vector3 tempp_1 = CardsOpened[0].transform.position;
-					Vector3 tempp_2 = CardsOpened[1].transform.position;
+					Vector3 name_pos_1 = CardsOpened[0].transform.position;
+					Vector3 name_pos_2 = CardsOpened[1].transform.position;
 					if (CardsOpened[0].transform.position.x > 0.5f) {
-						 tempp_1 += new Vector3(-0.6f, 0f, 0f);
+						 name_pos_1 += new Vector3(-0.6f, 0f, 0f);
 					}
 					if (CardsOpened[1].transform.position.x > 0.5f) {
-						tempp_2 += new Vector3(-0.6f, 0f, 0f);
+						name_pos_2 += new Vector3(-0.6f, 0f, 0f);
 					}
 					if (CardsOpened[0].transform.position.x < -0.5f) {
-						tempp_1 += new Vector3(0.6f, 0f, 0f);
+						name_pos_1 += new Vector3(0.6f, 0f, 0f);
 					}
 					if (CardsOpened[1].transform.position.x < -0.5f) {
-						tempp_2 += new Vector3(0.6f, 0f, 0f);
+						name_pos_2 += new Vector3(0.6f, 0f, 0f);
 					}
 					// Cards on the same row get a single centred label; the second is placed at
 					// 10000 so it lies off screen.
 					if (CardsOpened[0].transform.position.y == CardsOpened[1].transform.position.y) {
-						tempp_1 = new Vector3(0f, CardsOpened[1].transform.position.y, CardsOpened[1].transform.position.z);
-						tempp_2 = Vector3.one * 10000f;
+						name_pos_1 = new Vector3(0f, CardsOpened[1].transform.position.y, CardsOpened[1].transform.position.z);
+						name_pos_2 = Vector3.one * 10000f;
 						print(CardsOpened[0].transform.position.x + " " + CardsOpened[0].transform.position.y);
 					}
-					Camera.main.GetComponent<Game>().achievement_name(CardsOpened[0].name, tempp_1);
-					Camera.main.GetComponent<Game>().achievement_name(CardsOpened[1].name, tempp_2);
+					Camera.main.GetComponent<Game>().achievement_name(CardsOpened[0].name, name_pos_1);
+					Camera.main.GetComponent<Game>().achievement_name(CardsOpened[1].name, name_pos_2);
 					// Stepping i back after RemoveAt keeps the following entry from being skipped.
 					for (int i = 0; i < Game.zoznam_ovocia_aktualnej_hry.Count; i++) {
 						if (Game.zoznam_ovocia_aktualnej_hry[i].name == CardsOpened [0].name) {
