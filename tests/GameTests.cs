@@ -45,7 +45,7 @@ public class GameTests {
 	static void ClearBoard () => Pairs.ForEach (p => p.ForEach (Tap));
 
 	[Fact]
-	public void J1_StartStoresFirstRunHidesButtonsAndDealsTwoSecondsLater ()
+	public void StartStoresFirstRunHidesButtonsAndDealsTwoSecondsLater ()
 	{
 		Game game = Launch ();
 		Engine.Frame ();
@@ -64,7 +64,7 @@ public class GameTests {
 	}
 
 	[Fact]
-	public void J2_BoardHoldsSixUnlockedPairsInAGridWithOneBack ()
+	public void BoardHoldsSixUnlockedPairsInAGridWithOneBack ()
 	{
 		Dealt ();
 		List<GameObject> cards = Cards;
@@ -77,7 +77,7 @@ public class GameTests {
 	}
 
 	[Fact]
-	public void J2_EveryFourthBoardShowsTheNameOnTheSecondCardOfEachPair ()
+	public void EveryFourthBoardShowsTheNameOnTheSecondCardOfEachPair ()
 	{
 		Launch ();
 		Game.gameNumber = 3;
@@ -92,7 +92,7 @@ public class GameTests {
 	}
 
 	[Fact]
-	public void J3_TapTurnsTheCardOverAndEveryFlipCostsHalfAVitamin ()
+	public void TapTurnsTheCardOverAndEveryFlipCostsHalfAVitamin ()
 	{
 		Dealt ();
 		GameObject card = Cards [0];
@@ -113,7 +113,7 @@ public class GameTests {
 	}
 
 	[Fact]
-	public void J4_PairVanishesWithLabelsMismatchTurnsBackThirdFlipClosesTheOpenPair ()
+	public void PairVanishesWithLabelsMismatchTurnsBackThirdFlipClosesTheOpenPair ()
 	{
 		Dealt ();
 		List<List<GameObject>> pairs = Pairs;
@@ -144,7 +144,7 @@ public class GameTests {
 	}
 
 	[Fact]
-	public void J5_HudShowsFruitVitaminsAndTheBar ()
+	public void HudShowsFruitVitaminsAndTheBar ()
 	{
 		Dealt ();
 		Assert.Equal ("Fruit 6/10", Text ("text_fruit_energy"));
@@ -156,7 +156,7 @@ public class GameTests {
 	}
 
 	[Fact]
-	public void J6_OutOfVitaminsFailsTheBoardAndDealsANewOne ()
+	public void OutOfVitaminsFailsTheBoardAndDealsANewOne ()
 	{
 		Dealt ();
 		List<GameObject> cards = Cards;
@@ -179,7 +179,7 @@ public class GameTests {
 	}
 
 	[Fact]
-	public void J6_LastPairWithoutEnergyClearsTheBoardAndTheShownCountStopsAtFive ()
+	public void LastPairWithoutEnergyClearsTheBoardAndTheShownCountStopsAtFive ()
 	{
 		Game game = Dealt ();
 		List<List<GameObject>> pairs = Pairs;
@@ -196,7 +196,7 @@ public class GameTests {
 	}
 
 	[Fact]
-	public void J7_ClearedBoardLowersTotalEnergyAndUnlocksAFruitThatLeadsTheNextBoard ()
+	public void ClearedBoardLowersTotalEnergyAndUnlocksAFruitThatLeadsTheNextBoard ()
 	{
 		Game game = Dealt ();
 		ClearBoard ();
@@ -217,7 +217,7 @@ public class GameTests {
 	}
 
 	[Fact]
-	public void J7_WithEveryFruitOwnedNothingIsUnlockedAndProgressIsLogged ()
+	public void WithEveryFruitOwnedNothingIsUnlockedAndProgressIsLogged ()
 	{
 		Game game = Launch ();
 		game.zoznam_vsetkeho_defaultne_odomknuteho_ovocia = game.zoznam_vsetkeho_ovocia;
@@ -232,7 +232,7 @@ public class GameTests {
 	}
 
 	[Fact]
-	public void J8_NextStartLoadsStoredFruitAndSkipsUnknownNames ()
+	public void NextStartLoadsStoredFruitAndSkipsUnknownNames ()
 	{
 		Game game = Launch ();
 		Engine.Frame ();
@@ -245,7 +245,7 @@ public class GameTests {
 	}
 
 	[Fact]
-	public void J9_LabelFadesInHoldsFadesOutAndIsDestroyed ()
+	public void LabelFadesInHoldsFadesOutAndIsDestroyed ()
 	{
 		Dealt ();
 		Pairs [0].ForEach (Tap);
@@ -264,7 +264,7 @@ public class GameTests {
 	}
 
 	[Fact]
-	public void J10_UnlockPopupSpinsAboutZ ()
+	public void UnlockPopupSpinsAboutZ ()
 	{
 		Game game = Launch ();
 		Engine.Frame ();
@@ -278,7 +278,7 @@ public class GameTests {
 	}
 
 	[Fact]
-	public void J11_UnlockPopupBouncesInA70StepCycle ()
+	public void UnlockPopupBouncesInA70StepCycle ()
 	{
 		Game game = Launch ();
 		Engine.Frame ();
@@ -295,7 +295,7 @@ public class GameTests {
 	}
 
 	[Fact]
-	public void J12_ClearingOnRequestClosesAndRemovesEveryCardWithoutShrinking ()
+	public void ClearingOnRequestClosesAndRemovesEveryCardWithoutShrinking ()
 	{
 		Game game = Dealt ();
 		List<GameObject> cards = Cards;
